@@ -1,0 +1,1 @@
+<%@ Application Inherits="Restful.WCFService.Global" Language="C#" %>

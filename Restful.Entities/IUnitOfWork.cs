@@ -1,0 +1,9 @@
+using System;
+
+namespace Restful.Entities
+{
+	public interface IUnitOfWork : IDisposable
+	{
+		void Commit();
+	}
+}
