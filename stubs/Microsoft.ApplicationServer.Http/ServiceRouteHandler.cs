@@ -16,7 +16,7 @@ namespace Microsoft.ApplicationServer.Http
 	class ServiceRouteHandler : IRouteHandler, IHttpHandler
 	{
 		const string TestForm = @"</ul><form onsubmit=""fetch(u.value,{method:m.value,headers:{'Content-Type':t.value,Accept:t.value},body:m.value=='GET'?null:b.value}).then(r=>r.text().then(x=>o.textContent=r.status+'\n'+x));return false"">
-<input id=m value=GET> <input id=u value=Authors size=40> <input id=t value=application/xml><br>
+Method <input id=m value=GET> URI <input id=u value=Authors size=40> Type <input id=t value=application/xml><br>
 <textarea id=b cols=80 rows=6></textarea><br><button>Send</button></form><pre id=o></pre></body></html>";
 
 		static readonly Uri BaseUri = new Uri("http://localhost/");
