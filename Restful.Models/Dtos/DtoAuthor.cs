@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Restful.Models.Dtos
 {
@@ -13,8 +12,7 @@ namespace Restful.Models.Dtos
 
 		public override string ToString()
 		{
-			var books = Books ?? new List<DtoBook>();
-			return string.Format("Author {0} {1} [{2}]", Id, Name, string.Join("; ", books.Select(b => b.ToString())));
+			return string.Format("Author {0} {1} [{2}]", Id, Name, string.Join("; ", Books ?? new List<DtoBook>()));
 		}
 	}
 }
