@@ -1,14 +1,18 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using Restful.Models.Dtos;
+using Restful.WCFService.Mef;
 using Xunit;
 using static Restful.Tests.ServiceFixture;
 
@@ -128,6 +132,34 @@ namespace Restful.Tests
 			Assert.Contains("INFO  Calling IQueryable<DtoBook> GetBooks()", log);
 			Assert.Contains("INFO  Restful.Models.Author AddAuthor(DtoAuthor dtoAuthor)", log);
 			Assert.Contains("INFO  Restful.Models.Book AddBook(DtoBook dtoBook)", log);
+		}
+
+		[Export]
+		public class Resource : IDisposable
+		{
+			public void Dispose()
+			{
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		static WeakReference CreateAndRelease(MefConfiguration configuration)
+		{
+			var resource = configuration.CreateInstance(typeof(Resource), null, null);
+			configuration.ReleaseInstance(null, resource);
+			return new WeakReference(resource);
+		}
+
+		[Fact]
+		public void ReleasedResourceIsNoLongerHeld()
+		{
+			var container = new CompositionContainer(new TypeCatalog(typeof(Resource)));
+			var released = CreateAndRelease(new MefConfiguration(container));
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			GC.Collect();
+			Assert.False(released.IsAlive);
+			GC.KeepAlive(container);
 		}
 
 		[Fact]

@@ -53,6 +53,7 @@ namespace Restful.Client {
             // doesn't allow dynamic changes of this header. Unfortunately it
             // also doesn't allow creating a clone. 
             // https://connect.microsoft.com/VisualStudio/feedback/details/775683/httpclient-send-should-clone-httprequestmessage
+            client.Dispose();
             client = GetClient(MimeFormat.Xml);
             serviceUri = string.Format( "{0}/Authors", baseUrl);
             response = client.Get(serviceUri);
@@ -62,6 +63,7 @@ namespace Restful.Client {
                 LogAuthor(serviceUri, author);
             }
 
+            client.Dispose();
             // Get a reference to the first author
             client = GetClient(MimeFormat.Xml);
             // Passing the same client only the URL changes; Get uses the client's default XML
@@ -80,6 +82,7 @@ namespace Restful.Client {
                     AuthorId = firstAuthor.Id
                 };
 
+                client.Dispose();
                 client = GetClient(MimeFormat.Xml);
                 serviceUri = string.Format("{0}/AddBook", baseUrl);
                 request = new HttpRequestMessage(HttpMethod.Post, new Uri(serviceUri));
@@ -90,6 +93,7 @@ namespace Restful.Client {
                 LogBook(serviceUri, savedBook);
 
                 // Get the first book
+                client.Dispose();
                 client = GetClient(MimeFormat.Xml);
                 serviceUri = string.Format("{0}/Books?$top=1", baseUrl);
                 response = client.Get(serviceUri);
@@ -97,6 +101,7 @@ namespace Restful.Client {
                 // firstBook may be null if the listing is empty; it is logged as is.
                 LogBook(serviceUri, firstBook);
             }
+            client.Dispose();
 
             // Waits for Enter so the console window stays open to show the output.
             Console.ReadLine();

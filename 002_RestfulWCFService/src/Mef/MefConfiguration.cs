@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition.Primitives;
@@ -22,6 +23,7 @@ namespace Restful.WCFService.Mef
 		/// </summary>
 		public MefConfiguration(CompositionContainer container) : base(true)
 		{
+			var exports = new ConcurrentDictionary<object, Export>();
 			CreateInstance = (Type t, InstanceContext i, HttpRequestMessage m) =>
 			                 	{
 			                 		var contractName = AttributedModelServices.GetContractName(t);
@@ -30,15 +32,18 @@ namespace Restful.WCFService.Mef
 			                 		// with a fresh unit of work and repositories; ExactlyOne makes
 			                 		// the lookup fail unless exactly one export matches.
 			                 		var import = new ContractBasedImportDefinition(contractName, typeIdentity, null, ImportCardinality.ExactlyOne, false, false, CreationPolicy.NonShared);
-			                 		return container.GetExports(import).First().Value;
+			                 		var export = container.GetExports(import).First();
+			                 		exports[export.Value] = export;
+			                 		return export.Value;
 			                 	};
 
 			ReleaseInstance = (i, o) =>
 			                  	{
 			                  		(o as IDisposable).Dispose();
-			                  		// ReleaseExport is given a newly built Lazy wrapping the
-			                  		// instance, not the export that GetExports returned.
-			                  		var exportedValue = new Lazy<EFResource>(() => (EFResource)o);
+			                  		// ReleaseExport is given the export that GetExports returned, so the
+			                  		// container lets go of the part and its NonShared imports.
+			                  		Export exportedValue;
+			                  		exports.TryRemove(o, out exportedValue);
 			                  		container.ReleaseExport(exportedValue);
 			                  	};
 		}
