@@ -7,7 +7,6 @@ using System.Linq;
 using System.Net.Http;
 using System.ServiceModel;
 using Microsoft.ApplicationServer.Http;
-using Restful.WCFService.WebApi;
 
 namespace Restful.WCFService.Mef
 {
